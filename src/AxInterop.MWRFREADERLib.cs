@@ -55,8 +55,7 @@ namespace AxMWRFREADERLib
             if ((ocx == null)) {
                 throw new AxHost.InvalidActiveXStateException("OpenCard", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string returnValue = ocx.OpenCard(mode);
-            return returnValue;
+            return ocx.OpenCard(mode);
         }
         
         public virtual void CloseCard() {
@@ -95,8 +94,7 @@ namespace AxMWRFREADERLib
             if ((ocx == null)) {
                 throw new AxHost.InvalidActiveXStateException("MF_Read", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string returnValue = ocx.MF_Read(blocknr);
-            return returnValue;
+            return ocx.MF_Read(blocknr);
         }
         
         /// <summary>
@@ -125,8 +123,7 @@ namespace AxMWRFREADERLib
             if ((ocx == null)) {
                 throw new AxHost.InvalidActiveXStateException("MF_ReadValue", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int returnValue = ocx.MF_ReadValue(blocknr);
-            return returnValue;
+            return ocx.MF_ReadValue(blocknr);
         }
         
         public virtual void MF_Increment(short blocknr, int val) {
@@ -168,8 +165,7 @@ namespace AxMWRFREADERLib
             if ((ocx == null)) {
                 throw new AxHost.InvalidActiveXStateException("MF_Sam_rst", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string returnValue = ocx.MF_Sam_rst(baud);
-            return returnValue;
+            return ocx.MF_Sam_rst(baud);
         }
         
         /// <summary>
@@ -180,16 +176,14 @@ namespace AxMWRFREADERLib
             if ((ocx == null)) {
                 throw new AxHost.InvalidActiveXStateException("MF_Sam_trn", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string returnValue = ocx.MF_Sam_trn(ref samblock);
-            return returnValue;
+            return ocx.MF_Sam_trn(ref samblock);
         }
         
         public virtual string OpenReader() {
             if ((ocx == null)) {
                 throw new AxHost.InvalidActiveXStateException("OpenReader", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string returnValue = ocx.OpenReader();
-            return returnValue;
+            return ocx.OpenReader();
         }
         
         /// <summary>
@@ -200,16 +194,14 @@ namespace AxMWRFREADERLib
             if ((ocx == null)) {
                 throw new AxHost.InvalidActiveXStateException("MF_hex_a", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string returnValue = ocx.MF_hex_a(ref hex, hexLen);
-            return returnValue;
+            return ocx.MF_hex_a(ref hex, hexLen);
         }
         
         public virtual string MF_a_hex(ref string str, short strLen) {
             if ((ocx == null)) {
                 throw new AxHost.InvalidActiveXStateException("MF_a_hex", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string returnValue = ocx.MF_a_hex(ref str, strLen);
-            return returnValue;
+            return ocx.MF_a_hex(ref str, strLen);
         }
         
         /// <summary>
